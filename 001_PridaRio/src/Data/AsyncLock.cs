@@ -1,0 +1,33 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using PridaRio.Helpers;
+using PridaRio.Services;
+using PridaRio.Views;
+using SQLite;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Version = PridaRio.Version;
+
+namespace PridaRio.Data
+{
+    /// <summary>
+    /// One-at-a-time async lock; use as "using (await l.LockAsync())" so Dispose releases it.
+    /// </summary>
+    public class AsyncLock : IDisposable
+    {
+        public async Task<AsyncLock> LockAsync()
+        {
+            await _semaphoreSlim.WaitAsync();
+            return this;
+        }
+
+        public void Dispose()
+        {
+            // Call only once per successful LockAsync, or the count breaks the single-holder rule.
+            _semaphoreSlim.Release();
+        }
+
+        readonly SemaphoreSlim _semaphoreSlim = new SemaphoreSlim(1, 1);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PridaRio
+{
+    public interface IBaseUrl
+    {
+        string Get();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+namespace PridaRio
+{
+    public interface ICheckForUpdate
+    {
+        Task<bool> CheckForUpdate();
+        Task<DatabaseVersion> Update(UpdateViewModel viewModel);
+    }
+}

@@ -1,0 +1,8 @@
+using System.Threading.Tasks;
+namespace PridaRio
+{
+    public interface IStartUp
+    {
+        Task Startup();
+    }
+}

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using PridaRio.Helpers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Color = Xamarin.Forms.Color;
 
 namespace PridaRio
 {

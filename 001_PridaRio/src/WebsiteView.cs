@@ -14,7 +14,7 @@ namespace PridaRio
 			LocalWebView wbv = new LocalWebView ();
 			string baseUrl = Xamarin.Forms.Device.RuntimePlatform == "iOS"
 				? System.IO.Path.Combine (DependencyService.Get<IBaseUrl> ().Get (), "html", item.Url)
-				: "file://" + System.IO.Path.Combine (DependencyService.Get<IBaseUrl> ().Get (), "html", item.Url) + "/";
+				: System.IO.Path.Combine (DependencyService.Get<IBaseUrl> ().Get (), item.Url) + "/";
 			wbv.Source = new HtmlWebViewSource () { BaseUrl = baseUrl, Html = item.Html };
 			NavigationPage.SetBackButtonTitle (this, "aaa");
 			// Replaces the HTML entity with the registered-mark character because a page title is

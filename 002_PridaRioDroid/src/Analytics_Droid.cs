@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.Dependency(typeof(PridaRio.Droid.Analytics_Droid))]
 namespace PridaRio.Droid
 {
     /// <summary>

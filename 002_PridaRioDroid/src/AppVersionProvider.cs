@@ -1,6 +1,7 @@
 using Android.Content.PM;
 using PridaRio.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(PridaRio.Droid.AppVersionProvider))]
 namespace PridaRio.Droid
 {
     public class AppVersionProvider : IAppVersionProvider

@@ -1,12 +1,11 @@
+[assembly: Xamarin.Forms.Dependency(typeof(PridaRio.Droid.BaseUrl_Android))]
 namespace PridaRio.Droid
 {
     public class BaseUrl_Android : IBaseUrl
     {
         public string Get()
         {
-            // App.LibraryPath must end with a separator, otherwise "html/" is joined onto the
-            // folder name.
-            return "file://" + App.LibraryPath + "html/";
+            return "file://" + System.IO.Path.Combine(App.LibraryPath, "html") + "/";
         }
     }
 }

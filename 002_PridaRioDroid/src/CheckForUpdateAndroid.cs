@@ -9,6 +9,7 @@ using System.IO.Compression;
 using System.IO;
 using PridaRio.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(PridaRio.Droid.CheckForUpdateAndroid))]
 namespace PridaRio.Droid
 {
     /// <summary>
@@ -103,21 +104,21 @@ namespace PridaRio.Droid
                                 MemoryStream ms = new MemoryStream();
                                 zip.ExtractFile(entry, ms);
                                 ms.Position = 0;
-                                DataHelper.ImportHtml(ms, FRGItemDatabase.WebItemType.Main, "drug-details", HomeMasterView.dtp?.ViewModel);
+                                DataHelper.ImportHtml(ms, FRGItemDatabase.WebItemType.DTP, "drug-details", HomeMasterView.dtp?.ViewModel);
                             }
                             else if (entry.FilenameInZip.EndsWith("Checks.html", StringComparison.InvariantCultureIgnoreCase))
                             {
                                 MemoryStream ms = new MemoryStream();
                                 zip.ExtractFile(entry, ms);
                                 ms.Position = 0;
-                                DataHelper.ImportHtml(ms, FRGItemDatabase.WebItemType.LookUp, "chart", HomeMasterView.checks?.ViewModel);
+                                DataHelper.ImportHtml(ms, FRGItemDatabase.WebItemType.Check, "chart", HomeMasterView.checks?.ViewModel);
                             }
                             else if (entry.FilenameInZip.EndsWith("Infection.html", StringComparison.InvariantCultureIgnoreCase))
                             {
                                 MemoryStream ms = new MemoryStream();
                                 zip.ExtractFile(entry, ms);
                                 ms.Position = 0;
-                                DataHelper.ImportHtml(ms, FRGItemDatabase.WebItemType.Infection, "infection-control", HomeMasterView.infection?.ViewModel);
+                                DataHelper.ImportHtml(ms, FRGItemDatabase.WebItemType.InfectionControl, "infection-control", HomeMasterView.infection?.ViewModel);
                             }
                             else if (entry.FilenameInZip.EndsWith("ManualTasking.html", StringComparison.InvariantCultureIgnoreCase))
                             {
@@ -243,7 +244,7 @@ namespace PridaRio.Droid
                                     Name = entry.FilenameInZip,
                                     Html = Encoding.Default.GetString(bytes),
                                     Url = Path.GetDirectoryName(entry.FilenameInZip),
-                                    ItemType = FRGItemDatabase.WebItemType.Infection.ToString()
+                                    ItemType = FRGItemDatabase.WebItemType.InfectionControl.ToString()
                                 };
                                 await App.Database.SaveWebItem(wi);
                             }
@@ -326,7 +327,7 @@ namespace PridaRio.Droid
                             Name = entry.FilenameInZip,
                             Html = Encoding.Default.GetString(bytes),
                             Url = Path.GetDirectoryName(entry.FilenameInZip),
-                            ItemType = FRGItemDatabase.WebItemType.Infection.ToString()
+                            ItemType = FRGItemDatabase.WebItemType.InfectionControl.ToString()
                         };
                         await App.Database.SaveWebItem(wi);
                     }

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using SQLite;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(PridaRio.Droid.StartUpAndroid))]
 namespace PridaRio.Droid
 {
     /// <summary>
@@ -26,6 +27,7 @@ namespace PridaRio.Droid
                 {
                     App.urlRoot = "https://updates.example/updates/v2/";
                 }
+                App.urlRoot = Environment.GetEnvironmentVariable("FRG_UPDATE_URL") ?? App.urlRoot;
                 var path = Path.Combine(dataBasePath, "frg.db3");
                 var firstLaunch = true;
 

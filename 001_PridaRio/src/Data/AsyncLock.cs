@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using PridaRio.Helpers;
-using PridaRio.Services;
 using PridaRio.Views;
 using SQLite;
 using Xamarin.Essentials;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-using FRGItemDatabase;
+using static PridaRio.FRGItemDatabase;
 
 using HtmlAgilityPack;
 

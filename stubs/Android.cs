@@ -263,11 +263,9 @@ namespace Android.Webkit
         public bool UseWideViewPort { get; set; }
         public bool BuiltInZoomControls { get; set; }
         public bool DisplayZoomControls { get; set; }
-        public bool SupportZoom { get; private set; }
 
         public void SetSupportZoom(bool support)
         {
-            SupportZoom = support;
         }
     }
 }

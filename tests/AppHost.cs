@@ -122,6 +122,7 @@ namespace PridaRio.Tests
         public void Dispose()
         {
             Server.Stop();
+            Directory.Delete(DataFolder, true);
         }
     }
 

@@ -19,7 +19,10 @@ namespace PridaRio.Tests
         public UpdatedAppHost()
         {
             Pump(() => Output.Contains("alert: Updated"));
+            PageAfterUpdate = Shown;
         }
+
+        public Page PageAfterUpdate { get; }
 
         protected override bool StartServerFirst => true;
     }
@@ -56,7 +59,7 @@ namespace PridaRio.Tests
             Assert.Equal(new[] { "Cleaning the Vehicle", "InfectionControl_Sharps/index.html" }, await Names(WebItemType.InfectionControl));
             Assert.Contains("<!-- November update -->", App.Wrapper);
             Assert.True(File.Exists(Path.Combine(app.Documents, "html", "images", "sharps.png")));
-            Assert.IsType<SearchView>(AppHost.Shown);
+            Assert.IsType<SearchView>(app.PageAfterUpdate);
 
             var dtp = AppHost.Pick<DTPView>("DTPs");
             AppHost.Pump(() => dtp.ViewModel.WebItems?.Count == 2);
@@ -117,6 +120,7 @@ namespace PridaRio.Tests
             {
                 App.urlRoot = app.Server.Url;
                 otherServer.Stop();
+                Directory.Delete(folder, true);
                 await App.Database.SetCurrentVersion(stored);
             }
         }

@@ -67,10 +67,9 @@ namespace PridaRio
                 // The query returns rows in ID order, so they are re-sorted by name in the current
                 // culture.
                 sortedItems.Sort((c1, c2) => string.Compare(c1.Name, c2.Name, StringComparison.CurrentCulture));
+                FeedItems.Clear();
                 foreach (var item in sortedItems)
                 {
-                    // Items are appended, so a second load adds them after any already in the
-                    // list.
                     FeedItems.Add(item);
                 }
             }

@@ -119,11 +119,14 @@ namespace PridaRio.Tests
             var below = AppHost.Pick<AboutView>("About");
             var cpg = new CPGView();
             below.Navigation.PushAsync(cpg);
-            var feed = ((CPGsViewModel)cpg.BindingContext).FeedItems;
+            var viewModel = (CPGsViewModel)cpg.BindingContext;
+            var feed = viewModel.FeedItems;
             AppHost.Pump(() => feed.Count == 3);
             Assert.Equal(new[] { "Asthma", "Burns", "Cardiac Arrest" }, feed.Select(item => item.Name));
             cpg.ToolbarItems.Single().Command.Execute(null);
-            AppHost.Pump(() => feed.Count == 6);
+            AppHost.Pump(() => viewModel.IsNotBusy);
+            Assert.Same(feed, viewModel.FeedItems);
+            Assert.Equal(new[] { "Asthma", "Burns", "Cardiac Arrest" }, feed.Select(item => item.Name));
 
             var list = (ListView)((Grid)cpg.Content).Children[1];
             list.NotifyRowTapped(0, cell: null);

@@ -75,9 +75,10 @@ namespace PridaRio
             }
             catch (Exception ex)
             {
-                // Any failure in the query or sort ends in a generic alert; IsBusy is reset after
-                // it either way.
-                var page = new ContentPage();
+                // Any failure in the query or sort goes to analytics and ends in a generic alert on
+                // the main page; IsBusy is reset after it either way.
+                DependencyService.Get<IAnalytics>().SetException("ExecuteLoadItemsCommand - " + ex.Message, false);
+                var page = Application.Current.MainPage;
                 await page.DisplayAlert("Error", "Unable to load data.", "OK", "Cancel");
             }
 

@@ -106,7 +106,8 @@ namespace PridaRio
                 }
                 catch (Exception ex)
                 {
-                    var page = new ContentPage();
+                    DependencyService.Get<IAnalytics>().SetException("ExecuteLoadItemsCommand - " + ex.Message, false);
+                    var page = Application.Current.MainPage;
                     await page.DisplayAlert("Error", "Unable to load data.", "OK", "Cancel");
                 }
             }

@@ -142,9 +142,9 @@ namespace PridaRio
             _progress.SetBinding(IsVisibleProperty, "IsBusy");
             _progress.SetBinding(ProgressBar.ProgressProperty, "ProgressPercentage");
 
-            // Blocks the constructor until the database returns the version; Task.Run moves the
-            // query off this thread so Wait does not deadlock on it.
-            Task.Run(async () => { ViewModel.Version = await App.Database.GetCurrentVersion(); }).Wait();
+            // The version is read on the main thread without blocking it, so the label fills in
+            // once the database returns it.
+            _ = MainThread.InvokeOnMainThreadAsync(async () => ViewModel.Version = await App.Database.GetCurrentVersion());
         }
     }
 }

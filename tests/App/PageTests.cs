@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using PridaRio.Droid;
 using PridaRio.Views;
+using SQLite;
 using Xamarin.Forms;
 using Xunit;
 using static PridaRio.FRGItemDatabase;
@@ -80,6 +81,30 @@ namespace PridaRio.Tests
             AppHost.Back(page);
             AppHost.SearchBarOf(page).Text = " ";
             Assert.Equal(all.Split('|'), list.WebItems.Select(item => item.Name));
+        }
+
+        [Fact]
+        public async Task List_load_that_fails_shows_the_error_and_a_later_load_reads_again()
+        {
+            var dtp = AppHost.Pick<DTPView>("DTPs");
+            AppHost.Pump(() => dtp.ViewModel.WebItems?.Count == 3);
+            var connection = new SQLiteAsyncConnection(Path.Combine(app.Documents, "frg.db3"), storeDateTimeAsTicks: true);
+            await connection.ExecuteAsync("ALTER TABLE WebItem RENAME TO WebItemAway");
+            var before = AppHost.Output.Length;
+            try
+            {
+                dtp.ViewModel.ClearAllItems();
+                dtp.ViewModel.LoadItemsCommand.Execute(null);
+                AppHost.Pump(() => dtp.ViewModel.IsNotBusy);
+            }
+            finally
+            {
+                await connection.ExecuteAsync("ALTER TABLE WebItemAway RENAME TO WebItem");
+            }
+            Assert.Contains("alert: Error - Unable to load data. [OK]", AppHost.Output.Substring(before));
+            Assert.Contains("analytics: exception ExecuteLoadItemsCommand - no such table: WebItem", AppHost.Output.Substring(before));
+            dtp.ViewModel.LoadItemsCommand.Execute(null);
+            AppHost.Pump(() => dtp.ViewModel.WebItems.Count == 3);
         }
 
         [Fact]

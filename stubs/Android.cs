@@ -218,7 +218,7 @@ namespace Android.Views
         public void GetMetrics(Android.Util.DisplayMetrics outMetrics)
         {
             outMetrics.WidthPixels = 1080;
-            outMetrics.ScaledDensity = 3f;
+            outMetrics.Density = 3f;
         }
     }
 }
@@ -237,7 +237,7 @@ namespace Android.Util
     public class DisplayMetrics
     {
         public int WidthPixels { get; set; }
-        public float ScaledDensity { get; set; }
+        public float Density { get; set; }
     }
 }
 

@@ -27,7 +27,7 @@ namespace PridaRio.Droid
         {
             try
             {
-                var client = new WebClient();
+                using var client = new WebClient();
                 var str = await client.DownloadStringTaskAsync(new Uri($"{App.urlRoot}Version.txt"));
 
                 var version = JsonConvert.DeserializeObject<Version>(str);
@@ -68,7 +68,7 @@ namespace PridaRio.Droid
             {
                 viewModel.ProgressPercentage = 0;
                 viewModel.IsBusy = true;
-                var client = new WebClient();
+                using var client = new WebClient();
                 var str = await client.DownloadStringTaskAsync(new Uri($"{App.urlRoot}Version.txt"));
 
                 var version = JsonConvert.DeserializeObject<Version>(str);
@@ -210,11 +210,6 @@ namespace PridaRio.Droid
                         PublishDate = prodVersion.PublishDate.ToShortDateString(),
                         UpdateDate = DateTime.Now.ToShortDateString()
                     };
-
-                    // The version is saved after Update.zip and saved again after Files.zip. If
-                    // Files.zip then fails, the stored version is already advanced but null is
-                    // returned.
-                    await App.Database.SetCurrentVersion(result);
                 }
 
                 //load new webitems

@@ -61,11 +61,11 @@ namespace PridaRio.Droid
 
 				var metrics = new Android.Util.DisplayMetrics();
 				WindowManager.DefaultDisplay.GetMetrics(metrics);
-				// Width in scaled pixels, less 20 for padding. For example, 1080 px at a scaled
-				// density of 3.0 gives 360, then 340.
-				double width = (double)metrics.WidthPixels / metrics.ScaledDensity;
+				// Width in density-independent pixels, less 20 for padding. For example, 1080 px at
+				// a density of 3.0 gives 360, then 340.
+				double width = (double)metrics.WidthPixels / metrics.Density;
 				width -= 20; //accounts for padding
-				var imgReg = new Regex("(<img.*)src=\"(.*?)\".*\\>");
+				var imgReg = new Regex("(<img[^>]*)src=\"(.*?)\"[^>]*\\>");
 				var items = new List<Match>();
 				foreach (Match s in imgReg.Matches(src))
 				{

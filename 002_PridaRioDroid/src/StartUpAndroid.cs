@@ -53,9 +53,11 @@ namespace PridaRio.Droid
                 {
                     MemoryStream ms = new MemoryStream();
                     // Copies the asset into a seekable MemoryStream, because reading the zip's
-                    // central directory needs random access. LoadFilesZip reads from the stream's
-                    // current position.
-                    MainActivity._assetManager.Open("Files.zip").CopyTo(ms);
+                    // central directory needs random access, and rewinds it, because LoadFilesZip
+                    // reads from the stream's current position.
+                    using (var asset = MainActivity._assetManager.Open("Files.zip"))
+                        asset.CopyTo(ms);
+                    ms.Position = 0;
                     await CheckForUpdateAndroid.LoadFilesZip(ms);
                 }
             }

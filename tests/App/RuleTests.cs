@@ -107,5 +107,15 @@ namespace PridaRio.Tests
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public async Task Each_image_on_a_line_is_replaced_and_the_text_around_it_stays()
+        {
+            var adrenaline = (await App.Database.GetWebItemsByType(WebItemType.DTP, "Adrenaline")).Single();
+            var html = "<p>Ampoule: <img src=\"images/adrenaline.png\" /> or <img style=\"width:100%\" src=\"images/adrenaline.png\" /> in full.</p>";
+            var image = "src=\"data:image/png;base64," + (await App.Database.GetDataFile("html/images/adrenaline.png")).Data + "\"/>";
+            var formatted = await App.FormatHtml(adrenaline, DependencyService.Get<IBaseUrl>().Get(), html);
+            Assert.Equal("<p>Ampoule: <img " + image + " or <img style='width:340px' " + image + " in full.</p>", formatted);
+        }
     }
 }

@@ -126,6 +126,35 @@ namespace PridaRio.Tests
         }
 
         [Fact]
+        public async Task A_failed_files_download_keeps_the_stored_version_so_the_next_check_offers_the_update_again()
+        {
+            var check = DependencyService.Get<ICheckForUpdate>();
+            var stored = await App.Database.GetCurrentVersion();
+            var folder = Directory.CreateTempSubdirectory().FullName;
+            foreach (var name in new[] { "Version.txt", "Update.zip" })
+                File.Copy(Path.Combine(AppHost.RepoRoot, "stubs", "update-server", name), Path.Combine(folder, name));
+            var otherServer = new UpdateServer(folder);
+            try
+            {
+                otherServer.Start();
+                App.urlRoot = otherServer.Url;
+                await App.Database.SetCurrentVersion(new DatabaseVersion { Major = 1, Minor = 0 });
+                var viewModel = new UpdateViewModel();
+                Assert.Null(await check.Update(viewModel));
+                Assert.Equal("Error|Download Failed", viewModel.ErrorMessage);
+                Assert.Equal("1.0", (await App.Database.GetCurrentVersion()).Version);
+                Assert.True(await check.CheckForUpdate());
+            }
+            finally
+            {
+                App.urlRoot = app.Server.Url;
+                otherServer.Stop();
+                Directory.Delete(folder, true);
+                await App.Database.SetCurrentVersion(stored);
+            }
+        }
+
+        [Fact]
         public async Task Html_import_takes_blocks_whose_class_holds_the_name_by_their_direct_title()
         {
             var html = "<html><body><div class=\"chart wide\"><h2>Lift &amp; Carry</h2></div>"

@@ -85,10 +85,10 @@ namespace PridaRio.Droid
                     viewModel.ProgressPercentage = e.ProgressPercentage / 100.0;
                 };
 
-                var filesZip = await client.DownloadDataTaskAsync($"{App.urlRoot}Update.zip");
-                if (filesZip != null)
+                var updateZip = await client.DownloadDataTaskAsync($"{App.urlRoot}Update.zip");
+                if (updateZip != null)
                 {
-                    MemoryStream stream = new MemoryStream(filesZip);
+                    MemoryStream stream = new MemoryStream(updateZip);
                     var zip = ZipStorer.Open(stream, FileAccess.Read);
                     foreach (var entry in zip.ReadCentralDir())
                     {
@@ -133,63 +133,63 @@ namespace PridaRio.Droid
                                 // Used only to read the extension. The content is stored in the
                                 // database under a relative "html/..." name and is not written to
                                 // disk.
-                                var dataFile = Path.Combine(App.LibraryPath, "html", entry.FilenameInZip);
+                                var filePath = Path.Combine(App.LibraryPath, "html", entry.FilenameInZip);
                                 MemoryStream ms = new MemoryStream();
                                 zip.ExtractFile(entry, ms);
                                 ms.Position = 0;
-                                DataFile cf = new DataFile
+                                DataFile dataFile = new DataFile
                                 {
                                     Name = Path.Combine("html", entry.FilenameInZip),
                                 };
                                 var toSave = new byte[ms.Length];
                                 // The extension match is case-sensitive, so ".PNG" is not matched.
                                 // Files with any other extension are silently dropped.
-                                if (Path.GetExtension(dataFile) == ".png")
+                                if (Path.GetExtension(filePath) == ".png")
                                 {
                                     // A single Read is enough here because ms is a MemoryStream
                                     // that is already fully populated and rewound.
                                     ms.Read(toSave, 0, toSave.Length);
                                     // Binary images are stored as Base64 text, so that every
                                     // DataFile.Data holds a string.
-                                    cf.Data = new string(Convert.ToBase64String(toSave));
-                                    cf.DataType = "image/png";
-                                    await App.Database.SaveWebItem(cf);
+                                    dataFile.Data = new string(Convert.ToBase64String(toSave));
+                                    dataFile.DataType = "image/png";
+                                    await App.Database.SaveWebItem(dataFile);
                                 }
-                                else if (Path.GetExtension(dataFile) == ".css")
+                                else if (Path.GetExtension(filePath) == ".css")
                                 {
                                     ms.Read(toSave, 0, toSave.Length);
-                                    cf.Data = Encoding.UTF8.GetString(toSave);
-                                    cf.DataType = "text/css";
-                                    await App.Database.SaveWebItem(cf);
+                                    dataFile.Data = Encoding.UTF8.GetString(toSave);
+                                    dataFile.DataType = "text/css";
+                                    await App.Database.SaveWebItem(dataFile);
                                 }
-                                else if (Path.GetExtension(dataFile) == ".jpg")
+                                else if (Path.GetExtension(filePath) == ".jpg")
                                 {
                                     ms.Read(toSave, 0, toSave.Length);
-                                    cf.Data = Convert.ToBase64String(toSave);
-                                    cf.DataType = "image/jpeg";
-                                    await App.Database.SaveWebItem(cf);
+                                    dataFile.Data = Convert.ToBase64String(toSave);
+                                    dataFile.DataType = "image/jpeg";
+                                    await App.Database.SaveWebItem(dataFile);
                                 }
-                                else if (Path.GetExtension(dataFile) == ".svg")
+                                else if (Path.GetExtension(filePath) == ".svg")
                                 {
                                     ms.Read(toSave, 0, toSave.Length);
-                                    cf.Data = Convert.ToBase64String(toSave);
-                                    cf.DataType = "image/svg+xml";
-                                    await App.Database.SaveWebItem(cf);
+                                    dataFile.Data = Convert.ToBase64String(toSave);
+                                    dataFile.DataType = "image/svg+xml";
+                                    await App.Database.SaveWebItem(dataFile);
                                 }
-                                else if (Path.GetExtension(dataFile) == ".js")
+                                else if (Path.GetExtension(filePath) == ".js")
                                 {
                                     ms.Read(toSave, 0, toSave.Length);
-                                    cf.Data = Encoding.UTF8.GetString(toSave);
-                                    cf.DataType = "script/ecmascript";
-                                    await App.Database.SaveWebItem(cf);
+                                    dataFile.Data = Encoding.UTF8.GetString(toSave);
+                                    dataFile.DataType = "script/ecmascript";
+                                    await App.Database.SaveWebItem(dataFile);
                                 }
-                                else if (Path.GetExtension(dataFile) == ".txt")
+                                else if (Path.GetExtension(filePath) == ".txt")
                                 {
                                     ms.Read(toSave, 0, toSave.Length);
                                     // Uses Encoding.Default, unlike the UTF-8 used for css and js.
-                                    cf.Data = Encoding.Default.GetString(toSave);
-                                    cf.DataType = "text/text";
-                                    await App.Database.SaveWebItem(cf);
+                                    dataFile.Data = Encoding.Default.GetString(toSave);
+                                    dataFile.DataType = "text/text";
+                                    await App.Database.SaveWebItem(dataFile);
                                 }
                             }
                         }

@@ -55,9 +55,9 @@ namespace PridaRio.Droid
 				// stays external.
 				src = src.Replace("<link href='html/css/frg.css' rel='stylesheet' type='text/css' />",
 					"<style>" + cssFile.Data + "\r\n\t\t\t</style>");
-				Android.Views.Display _display = WindowManager.DefaultDisplay;
+				Android.Views.Display display = WindowManager.DefaultDisplay;
 				var size = new Point();
-				_display.GetSize(size);
+				display.GetSize(size);
 
 				var metrics = new Android.Util.DisplayMetrics();
 				WindowManager.DefaultDisplay.GetMetrics(metrics);
@@ -119,13 +119,13 @@ namespace PridaRio.Droid
 			// Accesses the asset from the native Android project
 			App.CopyFile = (filename, destination, overwrite) =>
 			{
-				string sqliteFilename = Path.Combine(destination, filename);
+				string destinationPath = Path.Combine(destination, filename);
 				// Returns false only when the file exists and overwrite is off.
-				if (File.Exists(sqliteFilename))
+				if (File.Exists(destinationPath))
 				{
 					if (overwrite)
 					{
-						File.Delete(sqliteFilename);
+						File.Delete(destinationPath);
 					}
 					else
 					{
@@ -135,8 +135,8 @@ namespace PridaRio.Droid
 
 				using (var input = this.Assets.Open(filename))
 				{
-					using (var outp = File.Create(sqliteFilename))
-						input.CopyTo(outp);
+					using (var output = File.Create(destinationPath))
+						input.CopyTo(output);
 				}
 				return true;
 			};

@@ -48,15 +48,14 @@ namespace PridaRio
 
             using (await _mutex.LockAsync())
             {
-                // Maps into the private test class because QueryAsync needs a mapped type; only
-                // Name is read back.
-                var tmp = (await database.QueryAsync<test>("SELECT Name FROM DataFile"));
-                return tmp.Select(a => a.Name).ToList();
+                // Maps into the private FileNameRow class because QueryAsync needs a mapped type;
+                // only Name is read back.
+                return (await database.QueryAsync<FileNameRow>("SELECT Name FROM DataFile")).Select(a => a.Name).ToList();
             }
 
         }
 
-        class test
+        class FileNameRow
         {
             public string Name { get; set; }
         }
@@ -117,13 +116,13 @@ namespace PridaRio
         /// Deletes by primary key and then inserts, so any existing row with the same key is
         /// replaced.
         /// </summary>
-        public async Task<int> SaveWebItem(DataFile WebItem)
+        public async Task<int> SaveWebItem(DataFile dataFile)
         {
             using (await _mutex.LockAsync())
             {
-                database.DeleteAsync(WebItem).Wait();
+                database.DeleteAsync(dataFile).Wait();
 
-                return await database.InsertAsync(WebItem);
+                return await database.InsertAsync(dataFile);
             }
         }
 

@@ -121,16 +121,16 @@ namespace PridaRio
                 }
             }
 
-            List<WebItem> _oemItems = new List<WebItem>();
+            List<WebItem> matchingItems = new List<WebItem>();
             // Matching ignores case by upper-casing both sides and checks both Name and Html. A
             // blank filter keeps every item. Results are ordered by Name.
             foreach (WebItem fi in AllItems.Where<WebItem>(item => { return string.IsNullOrWhiteSpace(filter) || item.Name.ToUpper().Contains(filter.ToUpper()) || item.Html.ToUpper().Contains(filter.ToUpper()); }).Distinct<WebItem>().OrderBy<WebItem, string>(item => item.Name))
             {
-                _oemItems.Add(fi);
+                matchingItems.Add(fi);
             }
 
             // Assigning a new list raises the FeedItems change so bound views refresh.
-            FeedItems = _oemItems;
+            FeedItems = matchingItems;
 
             IsBusy = false;
         }

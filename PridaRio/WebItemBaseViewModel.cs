@@ -125,7 +125,7 @@ namespace PridaRio
         /// <summary>
         /// Looks only in the filtered list, so an item the current filter hides returns null.
         /// </summary>
-        public WebItem GetwebItem(int id)
+        public WebItem GetWebItem(int id)
         {
             return WebItems.FirstOrDefault<WebItem>(i => i.Id == id);
         }

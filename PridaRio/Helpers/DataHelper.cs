@@ -15,7 +15,7 @@ namespace PridaRio.Helpers
         {
             var htmlResult = new HtmlDocument();
             htmlResult.Load(html);
-            var webItem = new List<WebItem>();
+            var webItems = new List<WebItem>();
             // This is a substring match on the whole class attribute, so any class containing
             // divClass also matches.
             var divs = htmlResult.DocumentNode.Descendants().Where(d => d.Attributes.Contains("class") && d.Attributes["class"].Value.Contains(divClass));
@@ -25,19 +25,19 @@ namespace PridaRio.Helpers
                 // Only direct h2 children count, and blocks without a non-blank title are dropped.
                 if (!string.IsNullOrWhiteSpace(title?.InnerText))
                 {
-                    var webBlog = new WebItem
+                    var webItem = new WebItem
                     {
                         Html = (item.OuterHtml),
                         ItemType = itemType.ToString(),
                         Name = title.InnerText.Replace("&amp;", "&")
                     };
-                    webItem.Add(webBlog);
+                    webItems.Add(webItem);
                 }
             }
             // All stored items of this type are replaced, not merged. If nothing matched, the type
             // ends up empty.
             await App.Database.DeleteWebItemsByType(itemType);
-            foreach (var item in webItem)
+            foreach (var item in webItems)
             {
                 await App.Database.SaveWebItem(item);
             }

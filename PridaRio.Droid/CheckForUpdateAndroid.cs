@@ -151,7 +151,7 @@ namespace PridaRio.Droid
                                     ms.Read(toSave, 0, toSave.Length);
                                     // Binary images are stored as Base64 text, so that every
                                     // DataFile.Data holds a string.
-                                    dataFile.Data = new string(Convert.ToBase64String(toSave));
+                                    dataFile.Data = Convert.ToBase64String(toSave);
                                     dataFile.DataType = "image/png";
                                     await App.Database.SaveWebItem(dataFile);
                                 }
@@ -219,7 +219,6 @@ namespace PridaRio.Droid
                 {
                     MemoryStream stream = new MemoryStream(webZip);
                     var zip = ZipStorer.Open(stream, FileAccess.Read);
-                    var count = zip.ReadCentralDir().Count();
                     foreach (var entry in zip.ReadCentralDir())
                     {
                         if (entry.FileSize > 0 && !entry.FilenameInZip.Contains("__"))
@@ -305,7 +304,6 @@ namespace PridaRio.Droid
         public static async Task<bool> LoadFilesZip(Stream stream)
         {
             var zip = ZipStorer.Open(stream, FileAccess.Read);
-            var count = zip.ReadCentralDir().Count();
             foreach (var entry in zip.ReadCentralDir())
             {
                 if (entry.FileSize > 0 && !entry.FilenameInZip.Contains("__"))

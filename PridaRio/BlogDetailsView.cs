@@ -11,10 +11,9 @@ namespace PridaRio
         {
 			DependencyService.Get<IAnalytics>().SetPageView(item.Name);
             BindingContext = item;
-			CustomWebView wbv = new CustomWebView();
             NavigationPage.SetBackButtonTitle(this, "aaa");
 			Title = (item.Name ?? "").Replace("&reg;", "®");
-			Content = wbv;
+			Content = new CustomWebView();
 			// Loading is started without awaiting, because a constructor cannot await; the page
 			// first appears with an empty web view.
 			LoadData(item).RunForget();

@@ -91,7 +91,7 @@ namespace PridaRio
         /// </summary>
         public WebItem GetFeedItem(int id)
         {
-            return FeedItems.FirstOrDefault<WebItem>(i => i.Id == id);
+            return FeedItems.FirstOrDefault(i => i.Id == id);
         }
     }
 }

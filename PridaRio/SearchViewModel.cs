@@ -114,7 +114,7 @@ namespace PridaRio
 
             if (!String.IsNullOrWhiteSpace(filter))
             {
-                var itemsToRemove = FeedItems.Where<WebItem>(fi => !fi.Name.ToUpper().Contains(filter.ToUpper()) && !fi.Html.ToUpper().Contains(filter.ToUpper())).ToList();
+                var itemsToRemove = FeedItems.Where(fi => !fi.Name.ToUpper().Contains(filter.ToUpper()) && !fi.Html.ToUpper().Contains(filter.ToUpper())).ToList();
                 foreach (WebItem item in itemsToRemove)
                 {
                     FeedItems.Remove(item);
@@ -124,7 +124,7 @@ namespace PridaRio
             List<WebItem> matchingItems = new List<WebItem>();
             // Matching ignores case by upper-casing both sides and checks both Name and Html. A
             // blank filter keeps every item. Results are ordered by Name.
-            foreach (WebItem fi in AllItems.Where<WebItem>(item => { return string.IsNullOrWhiteSpace(filter) || item.Name.ToUpper().Contains(filter.ToUpper()) || item.Html.ToUpper().Contains(filter.ToUpper()); }).Distinct<WebItem>().OrderBy<WebItem, string>(item => item.Name))
+            foreach (WebItem fi in AllItems.Where(item => { return string.IsNullOrWhiteSpace(filter) || item.Name.ToUpper().Contains(filter.ToUpper()) || item.Html.ToUpper().Contains(filter.ToUpper()); }).Distinct().OrderBy(item => item.Name))
             {
                 matchingItems.Add(fi);
             }
@@ -140,7 +140,7 @@ namespace PridaRio
         /// </summary>
         public WebItem GetFeedItem(int id)
         {
-            return FeedItems.FirstOrDefault<WebItem>(i => i.Id == id);
+            return FeedItems.FirstOrDefault(i => i.Id == id);
         }
 
 

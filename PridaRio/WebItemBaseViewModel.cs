@@ -118,7 +118,7 @@ namespace PridaRio
 
             // Matches Name only and ignores case by upper-casing both sides. For example, "iv"
             // matches "IV Fluids". A blank filter keeps every item in ID order.
-            WebItems = AllItems.Where<WebItem>(item => { return string.IsNullOrWhiteSpace(filter) || item.Name.ToUpper().Contains(filter.ToUpper()); }).ToList();
+            WebItems = AllItems.Where(item => { return string.IsNullOrWhiteSpace(filter) || item.Name.ToUpper().Contains(filter.ToUpper()); }).ToList();
             IsBusy = false;
         }
 
@@ -127,7 +127,7 @@ namespace PridaRio
         /// </summary>
         public WebItem GetWebItem(int id)
         {
-            return WebItems.FirstOrDefault<WebItem>(i => i.Id == id);
+            return WebItems.FirstOrDefault(i => i.Id == id);
         }
     }
 }

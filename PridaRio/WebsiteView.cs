@@ -12,7 +12,7 @@ namespace PridaRio
 			DependencyService.Get<IAnalytics>().SetPageView (item.Name);
 			BindingContext = item;
 			LocalWebView wbv = new LocalWebView ();
-			string baseUrl = Xamarin.Forms.Device.RuntimePlatform == "iOS"
+			string baseUrl = Device.RuntimePlatform == Device.iOS
 				? System.IO.Path.Combine (DependencyService.Get<IBaseUrl> ().Get (), "html", item.Url)
 				: System.IO.Path.Combine (DependencyService.Get<IBaseUrl> ().Get (), item.Url) + "/";
 			wbv.Source = new HtmlWebViewSource () { BaseUrl = baseUrl, Html = item.Html };

@@ -1,12 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using PridaRio.Helpers;
-using PridaRio.Views;
-using SQLite;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Version = PridaRio.Version;
 
 namespace PridaRio.Data
 {

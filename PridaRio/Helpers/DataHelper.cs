@@ -27,7 +27,7 @@ namespace PridaRio.Helpers
                 {
                     var webItem = new WebItem
                     {
-                        Html = (item.OuterHtml),
+                        Html = item.OuterHtml,
                         ItemType = itemType.ToString(),
                         Name = title.InnerText.Replace("&amp;", "&")
                     };

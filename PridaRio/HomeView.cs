@@ -23,21 +23,21 @@ namespace PridaRio
 			BindingContext = new HomeViewModel();
             Master = master = new HomeMasterView(ViewModel);
             MasterBehavior = MasterBehavior.Popover;
-            var m = new NavigationPage(master.PageSelection) { BarBackgroundColor = Color.LightGray.ToFormsColor() };
-            Detail = m;
+            var navigationPage = new NavigationPage(master.PageSelection) { BarBackgroundColor = Color.LightGray.ToFormsColor() };
+            Detail = navigationPage;
 			// The first detail page is registered as the DTP section so it is reused rather than
 			// created again.
-			pages.Add(MenuType.DTPs, m);
-			m.Icon = null;
+			pages.Add(MenuType.DTPs, navigationPage);
+			navigationPage.Icon = null;
 			master.PageSelectionChanged = (menuType) =>
             {
-                NavigationPage m2;
+                NavigationPage sectionPage;
                 if (pages.ContainsKey(menuType))
                 {
-                    m2 = pages[menuType];
+                    sectionPage = pages[menuType];
                     // On a repeat visit, a detail page left open on top is popped so the section
                     // reopens at its list.
-                    if (m2.CurrentPage is BlogDetailsView) m2.PopAsync();
+                    if (sectionPage.CurrentPage is BlogDetailsView) sectionPage.PopAsync();
                     ((BaseView)master.PageSelection).ResetView();
                     IsGestureEnabled = true;
                 }
@@ -45,11 +45,11 @@ namespace PridaRio
                 {
                     // First visit to a section builds and caches its navigation page, and the
                     // swipe gesture is turned off.
-                    m2 = new NavigationPage(master.PageSelection) { BarBackgroundColor = Color.LightGray.ToFormsColor() };
-                    pages.Add(menuType, m2);
+                    sectionPage = new NavigationPage(master.PageSelection) { BarBackgroundColor = Color.LightGray.ToFormsColor() };
+                    pages.Add(menuType, sectionPage);
                     IsGestureEnabled = false;
                 }
-                Detail = m2;
+                Detail = sectionPage;
                 Detail.Title = master.PageSelection.Title;
                 IsPresented = false;
             };
